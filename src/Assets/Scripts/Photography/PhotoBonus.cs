@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PhotoBonus : MonoBehaviour
+{
+    public float scoreValue = 10f;
+}
