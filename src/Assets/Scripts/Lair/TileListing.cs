@@ -116,7 +116,7 @@ public class TileListing {
 	public bool TileAt(int x,int y) {
 		if(x < 0 || x > _width - 1 || y < 0 || y > _height - 1)
 			return false;
-		else if (Get(x,y).m_type != TileType.None)
+		else if (Get(x,y).m_type != TileType.Empty)
 			return true;
 		else
 			return false;

@@ -37,8 +37,8 @@ namespace Photography
 
     [SerializeField] private MovementSettings   m_moveSettings                  = new MovementSettings();
     [SerializeField] private CameraSettings     m_cameraSettings                = new CameraSettings();
-    [SerializeField] private PrefabListing      m_prefabListing                 = new PrefabListing();
-    [SerializeField] private SoundListing       m_soundListing                  = new SoundListing();
+    [SerializeField] public  PrefabListing      m_prefabListing                 = new PrefabListing();
+    [SerializeField] public  SoundListing       m_soundListing                  = new SoundListing();
     
     private          bool                       _inputUsed                      = false;
     private          float                      _footstepTimer                  = 0.0f;

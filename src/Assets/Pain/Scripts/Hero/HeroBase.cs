@@ -39,7 +39,7 @@ namespace Hero
 			public float attribute_skill;
 			public float attribute_tastiness;
 
-			public int pref_phone;
+			public phone_t pref_phone;
 		}
 		[SerializeField]
 		public heroinfo_t m_heroInfo = new heroinfo_t();

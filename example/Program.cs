@@ -1,0 +1,49 @@
+// The example: does Unity's part and no more. It puts the start on one object, then reads input lines
+// ("Axis=value ... [frames]", spaces in axis names written as _, # starts a comment), runs those frames
+// with those axes held, and prints what the screen shows. It ends at the end of input or when the game quits.
+using System;
+using System.Globalization;
+using UnityEngine;
+
+static class Program
+{
+	static void Main()
+	{
+		new GameObject("Start").AddComponent<GameStart>();
+		string line;
+		while (!Engine.HasQuit && (line = Console.ReadLine()) != null)
+		{
+			int comment = line.IndexOf('#');
+			if (comment >= 0) line = line.Substring(0, comment);
+			int frames = 1;
+			Engine.ClearAxes();
+			foreach (string word in line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] pair = word.Split('=');
+				if (pair.Length == 2) Engine.SetAxis(pair[0].Replace('_', ' '), float.Parse(pair[1], CultureInfo.InvariantCulture));
+				else frames = int.Parse(word);
+			}
+			for (int i = 0; i < frames && !Engine.HasQuit; i++) Engine.RunFrames(1);
+			Print();
+		}
+		if (Engine.HasQuit) Console.WriteLine("(the game quit)");
+	}
+
+	// The texts on screen, and for each live camera where it stands, where it looks and what is in the middle of its view.
+	static void Print()
+	{
+		Console.WriteLine("== frame " + Engine.Frame);
+		foreach (Camera camera in UnityEngine.Object.FindObjectsOfType<Camera>())
+		{
+			if (!camera.enabled || camera.targetTexture != null) continue;
+			RaycastHit hit;
+			string seen = Physics.Raycast(new Ray(camera.transform.position, camera.transform.forward), out hit, 40f, (1 << 9) | (1 << 11) | (1 << 13))
+				? hit.transform.name + " at " + hit.distance.ToString("0.0", CultureInfo.InvariantCulture) : "nothing";
+			Console.WriteLine("view: " + camera.transform.parent.name + " camera at " + camera.transform.position + " looking " + camera.transform.forward + " at " + seen);
+		}
+		foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>())
+			Console.WriteLine(text.name + ": " + text.text.Replace("\n", " / "));
+		foreach (string label in Engine.Labels)
+			Console.WriteLine("label: " + label.Replace("\n", " / "));
+	}
+}

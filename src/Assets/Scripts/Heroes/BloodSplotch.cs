@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Hero
+{
+	public class BloodSplotch : MonoBehaviour
+	{
+	}
+}
