@@ -40,6 +40,12 @@ static class Program
 			string seen = Physics.Raycast(new Ray(camera.transform.position, camera.transform.forward), out hit, 40f, (1 << 9) | (1 << 11) | (1 << 13))
 				? hit.transform.name + " at " + hit.distance.ToString("0.0", CultureInfo.InvariantCulture) : "nothing";
 			Console.WriteLine("view: " + camera.transform.parent.name + " camera at " + camera.transform.position + " looking " + camera.transform.forward + " at " + seen);
+			foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
+			{
+				Vector3 p = camera.WorldToViewportPoint(c.bounds.center);
+				if ((c.gameObject.layer == 9 || c.gameObject.layer == 11) && p.z > 0f && p.z < 40f && p.x >= 0f && p.x <= 1f && p.y >= 0f && p.y <= 1f)
+					Console.WriteLine("  in view: " + (c.attachedRigidbody ? c.attachedRigidbody.name : c.name) + " at " + p.z.ToString("0.0", CultureInfo.InvariantCulture));
+			}
 		}
 		foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>())
 			Console.WriteLine(text.name + ": " + text.text.Replace("\n", " / "));

@@ -45,7 +45,7 @@ public class TileListing {
         if (x < 0 || x >= _width || y < 0 || y >= _height) {
             throw new IndexOutOfRangeException("Invalid coordinates - X:"+x+" - Y:"+y);
         }
-        return _objects[x + _width * y];
+        return _objects[y + _height * x];
 	}
 
 	// Misc

@@ -133,6 +133,7 @@ public class GameStart : MonoBehaviour
     GameObject    child         = new GameObject(name);
     child.transform.parent      = parent;
     child.transform.localPosition           = localPosition;
+    child.transform.localRotation           = Quaternion.identity;
     return child;
   }
 

@@ -1,0 +1,56 @@
+using System.Globalization;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Runs the game as the example does: the start on one object, axes held for some frames.
+static class Play
+{
+	public static void Start(int seed)
+	{
+		Engine.Clear();
+		UnityEngine.Random.InitState(seed);
+		Game.timeofday = 0f;
+		Game.player_health = 100f;
+		Game.player_money = 0f;
+		Game.mode = Mode.game;
+		new GameObject("Start").AddComponent<GameStart>();
+		Engine.RunFrames(1);
+	}
+
+	// One input line of the example: "Axis=value ..." (spaces in names as _), held for the frames given.
+	public static void Hold(string axes, int frames)
+	{
+		Engine.ClearAxes();
+		foreach (string word in axes.Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries))
+		{
+			string[] pair = word.Split('=');
+			Engine.SetAxis(pair[0].Replace('_', ' '), float.Parse(pair[1], CultureInfo.InvariantCulture));
+		}
+		Engine.RunFrames(frames);
+		Engine.ClearAxes();
+	}
+
+	// Axes held for one frame, then let go.
+	public static void Press(string axes)
+	{
+		Hold(axes, 1);
+		Engine.RunFrames(1);
+	}
+
+	// Opens the phone menu (selection at 0 from the start), moves to the item and picks it.
+	public static void MenuPick(int item)
+	{
+		Press("Menu=1");
+		for (int row = 0; row < item / 2; row++) Press("Motion_Vertical=-1");
+		if (item % 2 == 1) Press("Motion_Horizontal=1");
+		Press("Shoot=1");
+	}
+
+	public static T Find<T>(string name) where T : Component
+	{
+		foreach (T c in Object.FindObjectsOfType<T>()) if (c.name == name) return c;
+		return null;
+	}
+}
