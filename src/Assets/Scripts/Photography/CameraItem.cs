@@ -416,7 +416,7 @@ public class CameraItem : MonoBehaviour {
 					_mode = CameraMode.Lair;
 				}
 			} else if (_menumode_selection == 3) {
-				_mode = CameraMode.Hidden;
+				_controller.ModeChangeToEat();
 			} else if (_menumode_selection == 4) {
 				if (Lair.LairManagementHack.Active != null && Hero.HeroBase.HaveLiveHero == false) {
 					Lair.LairManagementHack.Active.InviteAdventurer();
