@@ -69,7 +69,7 @@ namespace UnityEngine
 				{
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+						if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
 						object value = f.GetValue(pair.Key);
 						Object mapped;
 						if (value is Object && map.TryGetValue((Object)value, out mapped)) value = mapped;

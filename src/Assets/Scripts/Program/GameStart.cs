@@ -34,10 +34,10 @@ public class GameStart : MonoBehaviour
     hero.AddComponent<HeroBase>().m_prefabInfo.bloodSplatter = blood;
     GameObject    heroCollision = Child(hero.transform,"Collision",Vector3.zero);
     heroCollision.layer         = 9;
-    Box(heroCollision,new Vector3(0.0f,1.0f,0.0f),new Vector3(0.8f,2.0f,0.8f),false);
-    Detector(hero.transform,"FloorDetector",Vector3.zero,new Vector3(0.6f,0.2f,0.6f));
-    Detector(hero.transform,"ChestDetector",new Vector3(0.0f,1.2f,0.0f),new Vector3(0.8f,0.8f,0.8f));
-    GameObject    model         = Child(hero.transform,"Model",Vector3.zero);
+    Box(heroCollision,Vector3.zero,new Vector3(0.8f,2.0f,0.8f),false);
+    Detector(hero.transform,"FloorDetector",new Vector3(0.0f,-1.0f,0.0f),new Vector3(0.6f,0.2f,0.6f));
+    Detector(hero.transform,"ChestDetector",new Vector3(0.0f,0.3f,0.0f),new Vector3(0.8f,1.0f,0.8f));
+    GameObject    model         = Child(hero.transform,"Model",new Vector3(0.0f,-1.0f,0.0f));
     model.AddComponent<Animation>();
     Child(model.transform,"Bip001 Pelvis",new Vector3(0.0f,1.0f,0.0f));
     GameObject    head          = Child(model.transform,"polyHead",new Vector3(0.0f,1.7f,0.0f));
