@@ -39,13 +39,28 @@ static class Play
 		Engine.RunFrames(1);
 	}
 
-	// Opens the phone menu (selection at 0 from the start), moves to the item and picks it.
+	// Opens the phone menu, moves to the first item, then to the one asked for, and picks it.
 	public static void MenuPick(int item)
 	{
 		Press("Menu=1");
+		for (int row = 0; row < 3; row++) Press("Motion_Vertical=1");
+		Press("Motion_Horizontal=-1");
 		for (int row = 0; row < item / 2; row++) Press("Motion_Vertical=-1");
 		if (item % 2 == 1) Press("Motion_Horizontal=1");
 		Press("Shoot=1");
+	}
+
+	// Turns the player's body and head for one frame so that its head camera looks at the point.
+	public static void LookAt(Vector3 point)
+	{
+		Transform head = Lair.LairManagementHack.Active.player.transform.Find("Camera");
+		Vector3 to = (point - head.position).normalized, forward = head.forward;
+		float yaw = (Mathf.Atan2(to.x, to.z) - Mathf.Atan2(forward.x, forward.z)) * Mathf.Rad2Deg;
+		Engine.ClearAxes();
+		Engine.SetAxis("Turn X", Mathf.Repeat(yaw + 180f, 360f) - 180f);
+		Engine.SetAxis("Turn Y", (float)(System.Math.Asin(to.y) - System.Math.Asin(forward.y)) * Mathf.Rad2Deg);
+		Engine.RunFrames(1);
+		Engine.ClearAxes();
 	}
 
 	public static T Find<T>(string name) where T : Component
