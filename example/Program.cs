@@ -49,6 +49,16 @@ static class Program
 		}
 		foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>())
 			Console.WriteLine(text.name + ": " + text.text.Replace("\n", " / "));
+		foreach (Transform selector in UnityEngine.Object.FindObjectsOfType<Transform>())
+		{
+			if (selector.name != "selector") continue;
+			foreach (Transform tile in selector.parent)
+				if (tile.name.StartsWith("tile") && (tile.localPosition - selector.localPosition).magnitude < 0.05f) Console.WriteLine("selector: on " + tile.name);
+		}
+		foreach (Light light in UnityEngine.Object.FindObjectsOfType<Light>())
+			if (light.intensity > 0f) Console.WriteLine("light: " + light.name + " shines " + light.transform.forward + " at " + light.intensity.ToString("0.0", CultureInfo.InvariantCulture));
+		foreach (Renderer renderer in UnityEngine.Object.FindObjectsOfType<Renderer>())
+			if (renderer.material.mainTexture != null) Console.WriteLine(renderer.name + ": shows picture #" + renderer.material.mainTexture.GetInstanceID());
 		foreach (string label in Engine.Labels)
 			Console.WriteLine("label: " + label.Replace("\n", " / "));
 	}

@@ -19,6 +19,9 @@ namespace UnityEngine
 	{
 		internal bool _destroyed;
 		string _name = "";
+		static int _count;
+		readonly int _id = ++_count;
+		public int GetInstanceID() { return _id; }
 		public virtual string name { get { return _name; } set { _name = value; } }
 
 		public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o._destroyed; }
