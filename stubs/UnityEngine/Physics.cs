@@ -132,6 +132,14 @@ namespace UnityEngine
 						rb.transform.position += push;
 						Vector3 v = rb.velocity;
 						v[axis] = 0f;
+						// resting on it: friction slows the slide
+						Vector2 slide = new Vector2(v.x, v.z);
+						if (axis == 1 && push.y > 0f && slide.magnitude > 0f)
+						{
+							slide = slide.normalized * Math.Max(0f, slide.magnitude - 6f * Time.deltaTime);
+							v.x = slide.x;
+							v.z = slide.y;
+						}
 						rb.velocity = v;
 					}
 				}
