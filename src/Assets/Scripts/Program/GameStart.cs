@@ -37,10 +37,12 @@ public class GameStart : MonoBehaviour
     Box(heroCollision,Vector3.zero,new Vector3(0.8f,2.0f,0.8f),false);
     Detector(hero.transform,"FloorDetector",new Vector3(0.0f,-1.0f,0.0f),new Vector3(0.6f,0.2f,0.6f));
     Detector(hero.transform,"ChestDetector",new Vector3(0.0f,0.3f,0.0f),new Vector3(0.8f,1.0f,0.8f));
-    GameObject    model         = Child(hero.transform,"Model",new Vector3(0.0f,-1.0f,0.0f));
+    GameObject    model         = Child(hero.transform,"Model",Vector3.zero);
     model.AddComponent<Animation>();
-    Child(model.transform,"Bip001 Pelvis",new Vector3(0.0f,1.0f,0.0f));
-    GameObject    head          = Child(model.transform,"polyHead",new Vector3(0.0f,1.7f,0.0f));
+    GameObject    pelvis        = Child(model.transform,"Bip001 Pelvis",Vector3.zero);
+    pelvis.layer                = 9;
+    Box(pelvis,Vector3.zero,new Vector3(0.6f,0.6f,0.4f),false);
+    GameObject    head          = Child(model.transform,"polyHead",new Vector3(0.0f,0.7f,0.0f));
     head.AddComponent<SkinnedMeshRenderer>();
     Child(head.transform,"HeadPoint",new Vector3(0.0f,0.1f,0.0f));
 
@@ -90,6 +92,7 @@ public class GameStart : MonoBehaviour
 
     // the lair editor's camera
     GameObject    building      = new GameObject("building");
+    building.SetActive(false);
     Camera        buildingCamera = Child(building.transform,"Camera",Vector3.zero).AddComponent<Camera>();
     buildingCamera.gameObject.AddComponent<LairCamera>();
 
