@@ -58,7 +58,10 @@ static class Program
 		foreach (Light light in UnityEngine.Object.FindObjectsOfType<Light>())
 			if (light.intensity > 0f) Console.WriteLine("light: " + light.name + " shines " + light.transform.forward + " at " + light.intensity.ToString("0.0", CultureInfo.InvariantCulture));
 		foreach (Renderer renderer in UnityEngine.Object.FindObjectsOfType<Renderer>())
+		{
 			if (renderer.material.mainTexture != null) Console.WriteLine(renderer.name + ": shows picture #" + renderer.material.mainTexture.GetInstanceID());
+			if (renderer.material.color.a < 1f) Console.WriteLine(renderer.name + ": fading, alpha " + renderer.material.color.a.ToString("0.00", CultureInfo.InvariantCulture));
+		}
 		foreach (string label in Engine.Labels)
 			Console.WriteLine("label: " + label.Replace("\n", " / "));
 	}
