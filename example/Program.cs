@@ -2,6 +2,7 @@
 // ("Axis=value ... [frames]", spaces in axis names written as _, # starts a comment), runs those frames
 // with those axes held, and prints what the screen shows. It ends at the end of input or when the game quits.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
@@ -40,11 +41,16 @@ static class Program
 			string seen = Physics.Raycast(new Ray(camera.transform.position, camera.transform.forward), out hit, 40f, (1 << 9) | (1 << 11) | (1 << 13))
 				? hit.transform.name + " at " + hit.distance.ToString("0.0", CultureInfo.InvariantCulture) : "nothing";
 			Console.WriteLine("view: " + camera.transform.parent.name + " camera at " + camera.transform.position + " looking " + camera.transform.forward + " at " + seen);
+			List<Transform> seenThings = new List<Transform>();
 			foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
 			{
-				Vector3 p = camera.WorldToViewportPoint(c.bounds.center);
-				if ((c.gameObject.layer == 9 || c.gameObject.layer == 11) && p.z > 0f && p.z < 40f && p.x >= 0f && p.x <= 1f && p.y >= 0f && p.y <= 1f)
-					Console.WriteLine("  in view: " + (c.attachedRigidbody ? c.attachedRigidbody.name : c.name) + " at " + p.z.ToString("0.0", CultureInfo.InvariantCulture));
+				Transform thing = c.attachedRigidbody ? c.attachedRigidbody.transform : c.transform;
+				Vector3 p = camera.WorldToViewportPoint(thing.position);
+				if ((c.gameObject.layer == 9 || c.gameObject.layer == 11) && !seenThings.Contains(thing) && p.z > 0f && p.z < 40f && p.x >= 0f && p.x <= 1f && p.y >= 0f && p.y <= 1f)
+				{
+					seenThings.Add(thing);
+					Console.WriteLine("  in view: " + thing.name + " at " + p.z.ToString("0.0", CultureInfo.InvariantCulture) + ", across " + p.x.ToString("0.00", CultureInfo.InvariantCulture) + ", up " + p.y.ToString("0.00", CultureInfo.InvariantCulture));
+				}
 			}
 		}
 		foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>())
