@@ -4,10 +4,6 @@ public static class SoundPlayer
 {
     public static void playOneShot(AudioClip clip, Vector3 position, Transform parent)
     {
-        if (clip == null)
-        {
-            return;
-        }
         GameObject obj = new GameObject("Sound");
         obj.transform.position = position;
         obj.transform.parent = parent;

@@ -12,8 +12,6 @@ namespace Hero
 		{
 			get
 			{
-				// a collider destroyed while touching never sends OnTriggerExit
-				_touching.RemoveAll(other => other == null);
 				return _touching.Count > 0;
 			}
 		}
