@@ -22,6 +22,9 @@ public class StartTests
 		}
 		Assert.True(dug > 4 && rock > 4);
 		Assert.Equal(TileType.GroundNormal, Map.Current.Get(1, 1).m_type);
+		Vector3 player = LairManagementHack.Active.player.transform.position;
+		Assert.Equal(TileType.GroundNormal, Map.Current.Get(Hero.AIMap.Coordinate(player).x, Hero.AIMap.Coordinate(player).y).m_type);
+		Assert.Equal(1f, player.y, 1);
 		Assert.Equal("00:00", Play.Find<TextMesh>("time").text);
 		Assert.Equal("$0", Play.Find<TextMesh>("money").text);
 		Assert.StartsWith("STARVATION IN\n33", Play.Find<TextMesh>("StarvationCounter").text);
