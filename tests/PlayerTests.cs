@@ -46,11 +46,16 @@ public class PlayerTests
 		Assert.Equal(2.5f, player.position.x, 1);
 		Assert.True(player.position.z > 5f);
 		Assert.NotEmpty(Object.FindObjectsOfType<AudioSource>());
+		Play.Hold("Motion_Vertical=1", 40);
+		Assert.Equal(8.5f, player.position.z, 1);
 		Play.Hold("Turn_X=9", 10);
 		Assert.Equal(1f, player.forward.x, 2);
 		Play.Press("Jump=1");
 		Engine.RunFrames(5);
 		Assert.True(player.position.y > 1.8f);
+		Play.Press("Jump=1");
+		Engine.RunFrames(5);
+		Assert.True(player.position.z < 8f);
 		Play.Hold("Motion_Horizontal=1", 150);
 		Assert.InRange(player.position.z, -0.2f, 0f);
 		Assert.Equal(1f, player.position.y, 1);
