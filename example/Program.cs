@@ -30,7 +30,7 @@ static class Program
 		if (Engine.HasQuit) Console.WriteLine("(the game quit)");
 	}
 
-	// The texts on screen, and for each live camera where it stands, where it looks and what is in the middle of its view.
+	// What the screen shows: each live camera's place, aim and view, the texts, the menu selector, lights, pictures and labels.
 	static void Print()
 	{
 		Console.WriteLine("== frame " + Engine.Frame);
