@@ -53,11 +53,16 @@ static class Program
 				}
 			}
 		}
+		// The phone's loader covers its screen (the panels under its Canvas) until it has slid half its way up.
+		Transform covered = null;
+		foreach (Transform loader in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (loader.name == "panelLoader" && loader.localPosition.y < 5f) covered = loader.parent;
+		if (covered != null) Console.WriteLine("phone: covered");
 		foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>())
-			Console.WriteLine(text.name + ": " + text.text.Replace("\n", " / "));
+			if (!Under(text.transform, covered)) Console.WriteLine(text.name + ": " + text.text.Replace("\n", " / "));
 		foreach (Transform selector in UnityEngine.Object.FindObjectsOfType<Transform>())
 		{
-			if (selector.name != "selector") continue;
+			if (selector.name != "selector" || Under(selector, covered)) continue;
 			foreach (Transform tile in selector.parent)
 				if (tile.name.StartsWith("tile") && (tile.localPosition - selector.localPosition).magnitude < 0.05f) Console.WriteLine("selector: on " + tile.name);
 		}
@@ -65,10 +70,16 @@ static class Program
 			if (light.intensity > 0f) Console.WriteLine("light: " + light.name + " shines " + light.transform.forward + " at " + light.intensity.ToString("0.0", CultureInfo.InvariantCulture));
 		foreach (Renderer renderer in UnityEngine.Object.FindObjectsOfType<Renderer>())
 		{
-			if (renderer.material.mainTexture != null) Console.WriteLine(renderer.name + ": shows picture #" + renderer.material.mainTexture.GetInstanceID());
+			if (renderer.material.mainTexture != null && !Under(renderer.transform, covered)) Console.WriteLine(renderer.name + ": shows picture #" + renderer.material.mainTexture.GetInstanceID());
 			if (renderer.material.color.a < 1f) Console.WriteLine(renderer.name + ": fading, alpha " + renderer.material.color.a.ToString("0.00", CultureInfo.InvariantCulture));
 		}
 		foreach (string label in Engine.Labels)
 			Console.WriteLine("label: " + label.Replace("\n", " / "));
+	}
+
+	static bool Under(Transform thing, Transform canvas)
+	{
+		for (; thing != null; thing = thing.parent) if (thing == canvas) return true;
+		return false;
 	}
 }

@@ -51,9 +51,7 @@ namespace UnityEngine
 
 	public class SkinnedMeshRenderer : Renderer
 	{
-		readonly Dictionary<int, float> _weights = new Dictionary<int, float>();
-		public void SetBlendShapeWeight(int index, float value) { _weights[index] = value; }
-		public float GetBlendShapeWeight(int index) { float w; return _weights.TryGetValue(index, out w) ? w : 0f; }
+		public void SetBlendShapeWeight(int index, float value) { }
 	}
 
 	public enum TextureFormat { RGB24 }
@@ -91,10 +89,8 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		string _playing;
 		readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
-		public void CrossFade(string animation, float fadeLength) { _playing = animation; }
-		public bool IsPlaying(string animation) { return _playing == animation; }
+		public void CrossFade(string animation, float fadeLength) { }
 		public AnimationState this[string name]
 		{
 			get
@@ -118,7 +114,6 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = clip != null; }
+		public void Play() { }
 	}
 }
