@@ -32,6 +32,9 @@ public class PlayerTests
 		Assert.Equal("01:01", Play.Find<TextMesh>("time").text);
 		Assert.NotEqual(sky, Play.Find<Light>("SkyLight").transform.forward);
 		Assert.Equal("STARVATION IN\n325", Play.Find<TextMesh>("StarvationCounter").text);
+		Game.timeofday = 719.9f;
+		Engine.RunFrames(1);
+		Assert.True((Vector3.down - Play.Find<Light>("SkyLight").transform.forward).magnitude < 0.01f);
 		Game.player_health = 0.001f;
 		Engine.RunFrames(1);
 		Assert.False(LairManagementHack.Active.player.activeSelf);

@@ -59,7 +59,7 @@ namespace Lair
 
 			if(skyLight)
 			{
-				skyLight.transform.rotation = Quaternion.Euler(Game.timeofday / 3600.0f * 360.0f - 90.0f, 330.0f, 0.0f);
+				skyLight.transform.rotation = Quaternion.Euler(Game.timeofday / 1440.0f * 360.0f - 90.0f, 330.0f, 0.0f);
 			}
 			
 			if(cameraMode != cameraItem.Mode && cameraItem.Mode == CameraMode.Lair)
