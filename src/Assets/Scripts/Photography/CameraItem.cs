@@ -371,11 +371,11 @@ public class CameraItem : MonoBehaviour {
 						moneygain = PhotoScorer.ScoreOf(photo, new Hero.HeroBase.heroinfo_t());
 					}
 				}
-				bool suddenlyurnsoutimgonnafaimeafameisuperFAME = false;
+				bool viral = false;
 				if (UnityEngine.Random.Range(0f, 100f) < 0.3f) {
-					suddenlyurnsoutimgonnafaimeafameisuperFAME = true;
+					viral = true;
 				}
-				if (suddenlyurnsoutimgonnafaimeafameisuperFAME) {
+				if (viral) {
 					moneygain *= UnityEngine.Random.Range(7f, 20f);
 				}
 				Game.player_money += moneygain;
@@ -385,7 +385,7 @@ public class CameraItem : MonoBehaviour {
 				MoneyPopup popup = popupholder.AddComponent<MoneyPopup>();
 				popup.m_skin = Files.Current.m_skin;
 				if (Mathf.RoundToInt(moneygain) > 0) {
-					if (!suddenlyurnsoutimgonnafaimeafameisuperFAME) {
+					if (!viral) {
 						popup.m_text = "That photo earned $"+Mathf.RoundToInt(moneygain);
 					} else {
 						popup.m_text = "The photo went viral!\nYou got $"+Mathf.RoundToInt(moneygain);
