@@ -452,8 +452,8 @@ public class CameraItem : MonoBehaviour {
 			_mode = newMode;
 		}
 	}
-	public void SetShown(bool newMode) {
-		_shown = newMode;
+	public void SetShown(bool shown) {
+		_shown = shown;
 	}
 	public void SetSpyglassTarget(Hero.HeroBase newTarget) {
 		_spyglass_target = newTarget;
