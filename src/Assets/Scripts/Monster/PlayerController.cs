@@ -118,7 +118,7 @@ namespace Photography
 
     void UpdateCameraTurning()
     {
-      if(!(bool)_headTransform)
+      if(!_headTransform)
       {
         return;
       }
@@ -149,7 +149,7 @@ namespace Photography
       if(_contextMenu==null)
       {
         bool cangetcontext = true;
-        if((bool)_cameraphone)
+        if(_cameraphone)
         {
           if(_cameraphone.Mode==CameraMode.Menu||_cameraphone.Mode==CameraMode.PhotoBrowser)
           {
@@ -200,7 +200,7 @@ namespace Photography
 
     void UpdateCameraItemHandling()
     {
-      if(!(bool)_cameraphone||!(bool)_headCamera)
+      if(!_cameraphone||!_headCamera)
       {
         return;
       }
@@ -329,7 +329,7 @@ namespace Photography
 
     void UpdateAttackHandling()
     {
-      if(!(bool)_cameraphone||_cameraphone.Mode!=CameraMode.Hidden)
+      if(!_cameraphone||_cameraphone.Mode!=CameraMode.Hidden)
       {
         return;
       }
@@ -605,7 +605,7 @@ namespace Photography
 
     void QuickEatFinish(HeroBase hero)
     {
-      if((bool)hero)
+      if(hero)
       {
         transform.position        = hero.transform.position - hero.transform.forward*0.8f;
         Vector3   todir           = hero.transform.position - transform.position;
