@@ -117,7 +117,7 @@ namespace Hero
 			{
 				for(int y = 0; y < _height; y ++)
 				{
-					_tiles[x + _width * y].m_type = (AITileType)(int)Lair.Map.Current.Get(x, y).m_type;
+					_tiles[x + _width * y].m_type = (AITileType)Lair.Map.Current.Get(x, y).m_type;
 				}
 			}
 		}
